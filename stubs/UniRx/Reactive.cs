@@ -57,9 +57,15 @@ namespace UniRx
             }
         }
 
+        /// <summary>An error in the first emission is logged and leaves the observer unsubscribed.</summary>
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            observer.OnNext(value);
+            try { observer.OnNext(value); }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
+                return Disposable.Empty;
+            }
             var node = new Node { observer = observer, previous = last };
             if (last == null) first = node; else last.next = node;
             last = node;

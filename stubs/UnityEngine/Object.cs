@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -32,6 +33,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)(Object)EngineLoop.Clone((GameObject)(Object)original, null, true, (position, rotation));
+
+        /// <summary>The active scene objects, or their components, of a type, in hierarchy order.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+            => EngineLoop.SceneObjects(true).SelectMany(go => go.components.Cast<Object>().Prepend(go)).OfType<T>().ToArray();
 
         public static bool operator ==(Object x, Object y)
         {
@@ -117,6 +122,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>()
         {

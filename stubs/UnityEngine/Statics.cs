@@ -120,7 +120,7 @@ namespace UnityEngine
         static void Write(object message, LogType type)
         {
             string text = message is Exception e ? e.GetType().Name + ": " + e.Message : message?.ToString() ?? "Null";
-            if (printToConsole) Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            if (printToConsole) Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (message is Exception x ? "\n" + x.StackTrace : ""));
             Application.Log(text, message is Exception ex ? ex.StackTrace : "", type);
         }
     }
