@@ -206,6 +206,7 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
                 case Rigidbody2D r: return r.velocity == Vector2.zero ? "" : " velocity=" + r.velocity;
                 case AudioSource a: return a.isPlaying ? FormattableString.Invariant($" playing={a.clip?.name} volume={a.volume:0.##}") : "";
                 case Animator a: return a.currentState == null ? "" : " animating=" + a.currentState;
+                case Camera k: return FormattableString.Invariant($" size={k.orthographicSize:0.##}");
                 default: return "";
             }
         }
