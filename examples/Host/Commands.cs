@@ -24,7 +24,7 @@ namespace Host
   keydown KEY | keyup KEY  hold or release a key
   axis NAME VALUE          hold an input axis (Horizontal, Vertical, Zoom, Mouse ScrollWheel); 0 lets go
   wait N | wait Ns         let N frames or N seconds pass
-  move OBJ X Y             put an object at a world point
+  move OBJ X Y             put an object at rest at a world point
   touch OBJ OBJ | part OBJ OBJ        two objects start or stop touching
   slider OBJ VALUE         drag a slider to a value and let go
   dropdown OBJ VALUE       choose a dropdown entry
@@ -67,14 +67,16 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
                     case "keyup": Input.SetKey(Key(w[1]), false); Frames(1); break;
                     case "axis": Input.SetAxis(string.Join(" ", w.Skip(1).Take(w.Length - 2)), Number(w[w.Length - 1])); Frames(1); break;
                     case "wait": Frames(w[1].EndsWith("s") ? (int)Math.Round(Number(w[1].TrimEnd('s')) / Time.deltaTime) : int.Parse(w[1])); break;
-                    case "move": var moved = Find(w[1]).transform; moved.position = new Vector3(Number(w[2]), Number(w[3]), moved.position.z); break;
-                    case "touch": if (!EngineLoop.Touch(Collider(w[1]), Collider(w[2]))) Out.WriteLine("no contact: a collider is off, inactive or already touching"); break;
-                    case "part": if (!EngineLoop.Part(Collider(w[1]), Collider(w[2]))) Out.WriteLine("they were not touching"); break;
+                    case "move": Move(Find(w[1]), Number(w[2]), Number(w[3])); break;
+                    case "touch": Contact(w, true); break;
+                    case "part": Contact(w, false); break;
                     case "slider":
                         var slider = Find(w[1]);
-                        slider.GetComponent<Slider>().value = Number(w[2]);
-                        slider.GetComponent<EventTrigger>()?.OnPointerUp(new BaseEventData(EventSystem.current));
-                        Frames(1);
+                        Frame(() =>
+                        {
+                            slider.GetComponent<Slider>().value = Number(w[2]);
+                            slider.GetComponent<EventTrigger>()?.OnPointerUp(new BaseEventData(EventSystem.current));
+                        });
                         break;
                     case "dropdown": Find(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); break;
                     case "show": Out.Write(Show(w.Length > 1 ? Find(w[1]) : null)); break;
@@ -91,11 +93,14 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
 
         public static void Frames(int count)
         {
-            for (int i = 0; i < count; i++)
-            {
-                EngineLoop.Step();
-                ReportScene();
-            }
+            for (int i = 0; i < count; i++) Frame(null);
+        }
+
+        /// <summary>One frame, in which the host's own act runs as the engine's physics and event system would.</summary>
+        static void Frame(Action act)
+        {
+            EngineLoop.Step(act);
+            ReportScene();
         }
 
         static void ReportScene()
@@ -114,10 +119,19 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
                 Out.WriteLine("press: " + go.name + " is not an active, enabled and interactable button");
                 return;
             }
-            if (EventSystem.current) EventSystem.current.SetSelectedGameObject(go);
-            try { button.onClick.Invoke(); }
-            catch (Exception e) { Debug.LogException(e); }
-            Frames(1);
+            Frame(() =>
+            {
+                if (EventSystem.current) EventSystem.current.SetSelectedGameObject(go);
+                button.onClick.Invoke();
+            });
+        }
+
+        static void Contact(string[] w, bool touch)
+        {
+            Collider2D a = Collider(w[1]), b = Collider(w[2]);
+            bool done = false;
+            Frame(() => done = touch ? EngineLoop.Touch(a, b) : EngineLoop.Part(a, b));
+            if (!done) Out.WriteLine(touch ? "no contact: a collider is off, inactive or already touching" : "they were not touching");
         }
 
         /// <summary>An active object by name, path, NAME#k or @X,Y.</summary>
@@ -139,6 +153,14 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
             }
             else found = GameObject.Find(reference);
             return found ?? throw new ArgumentException("no active object " + reference);
+        }
+
+        /// <summary>The host's physics: the object comes to rest at the point.</summary>
+        static void Move(GameObject go, float x, float y)
+        {
+            go.transform.position = new Vector3(x, y, go.transform.position.z);
+            var body = go.GetComponent<Rigidbody2D>();
+            if (body != null) body.velocity = Vector2.zero;
         }
 
         static Collider2D Collider(string reference)

@@ -27,8 +27,8 @@ namespace UnityEngine
 
         public static string loadedScene { get; private set; }
 
-        /// <summary>Runs one frame.</summary>
-        public static void Step()
+        /// <summary>Runs one frame; what the host does in it (a click, a contact) runs before the Update pass, as the physics and event system do.</summary>
+        public static void Step(Action inFrame = null)
         {
             frame++;
             Input.NextFrame();
@@ -45,6 +45,8 @@ namespace UnityEngine
                 }
             }
             RaiseStays();
+            try { inFrame?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
             foreach (var b in Behaviours(b => b.started))
                 if (b && b.enabled && b.gameObject.activeInHierarchy) Send(b, "Update");
             foreach (var co in coroutines.ToArray())
