@@ -185,7 +185,7 @@ namespace Host
             foreach (var key in new[] { "Left", "Up", "Right" }) Renderer(Obj(key, howToControl), "inactive" + key);
             GameTutorial.GetComponent<GameSceneTutorialView>()
                 .Set("transparentSquare", Sprite2D("transparentSquare")).Set("backStageHintPrefab", Sprite2D("backStageHintPrefab"))
-                .Set("helpRecommendPanel", helpRecommend).Set("howToControlPrefab", howToControl).Set("arrowPrefab", Sprite2D("arrowPrefab"))
+                .Set("helpRecommendPanel", helpRecommend).Set("howToControlPrefab", howToControl).Set("arrowPrefab", Arrow())
                 .Set("questionPrefab", Sprite2D("questionPrefab")).Set("exclamationPrefab", Sprite2D("exclamationPrefab"));
             Focus(GameTutorial);
 
@@ -196,7 +196,9 @@ namespace Host
         {
             SelectTutorial = Obj("SelectSceneTutorial", null, typeof(SelectSceneTutorialModel), typeof(SelectSceneTutorialPresenter), typeof(SelectSceneTutorialView));
             Focus(SelectTutorial);
-            StageButton = Button("StageButton", null, typeof(StageButtonView));
+            // A stage button tells a double click from a click; nothing in the scripts listens to the double click.
+            StageButton = Ui("StageButton", null, typeof(Image), typeof(DoubleClickButton), typeof(StageButtonView));
+            StageButton.GetComponent<DoubleClickButton>().OnDoubleClick = new UnityEngine.Events.UnityEvent();
             Text("Text", StageButton);
             ObjectInfoPanel = Ui("ObjectInfoPanel", null);
             Ui("BlockImage", ObjectInfoPanel, typeof(Image));
@@ -216,6 +218,14 @@ namespace Host
             var effectUi = Ui("FocusEffectUI", null, typeof(Image));
             effectUi.GetComponent<Image>().sprite = Sprite("effPrefUI");
             go.AddComponent<FocusView>().Set("effPref", Sprite2D("effPref")).Set("effPrefUI", effectUi);
+        }
+
+        /// <summary>The tutorial's arrow bobs over its target.</summary>
+        static GameObject Arrow()
+        {
+            var arrow = Sprite2D("arrowPrefab");
+            arrow.AddComponent<EmphasizePoint>();
+            return arrow;
         }
 
         static GameObject Sprite2D(string name)

@@ -10,6 +10,8 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    /// <summary>A copy made by Instantiate starts with no listeners: the stand-in has no persistent ones.</summary>
+    [Serializable]
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
@@ -23,6 +25,7 @@ namespace UnityEngine.Events
         }
     }
 
+    [Serializable]
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
