@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,31 @@ public abstract class Session : IDisposable
     {
         foreach (var line in lines) Commands.Run(line);
     }
+
+    /// <summary>A save whose tutorial is cleared, as plain JSON (FileUtility reads a file that starts with '{' as it is).</summary>
+    protected void SaveWithTutorialCleared(int openedPacks = 0)
+    {
+        Directory.CreateDirectory(SaveFolder + "/Data");
+        File.WriteAllText(SaveFolder + "/Data/playerData", "{\"tutorialCleared\":true,\"tutorialProgress\":7,\"numberOfOpenedPacks\":" + openedPacks + "}");
+    }
+
+    /// <summary>From the Select scene, the given stage of the shown pack, loaded into the Game scene.</summary>
+    protected void EnterStage(int stage)
+    {
+        Start("Select");
+        Run("wait 2", "press StageButton(Clone)#" + stage, "press LoadStageButton", "wait 3");
+    }
+
+    protected GameModel Model => Get<GameModel>("GameManager");
+
+    /// <summary>The world point of a stage cell, as MapView places it.</summary>
+    protected string Cell(int x, int y) => (x - Model.Width / 2) + " " + (y - Model.Height / 2);
+
+    /// <summary>The object at a stage cell, by the host's @X,Y reference.</summary>
+    protected string At(int x, int y) => "@" + Cell(x, y).Replace(' ', ',');
+
+    /// <summary>How many sound effects of a clip are playing now.</summary>
+    protected int Playing(string clip) => Find("AudioPlayer").transform.Cast<Transform>().Count(t => t.name == "SEPlayer(" + clip + ")");
 
     protected GameObject Find(string reference) => Commands.Find(reference);
     protected T Get<T>(string reference) => Find(reference).GetComponent<T>();
