@@ -58,6 +58,12 @@ namespace UnityEngine
     {
         public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
 
+        internal Vector2[] WorldPoints()
+        {
+            Vector3 at = transform.position, scale = transform.lossyScale;
+            return points.Select(p => new Vector2(at.x + (offset.x + p.x) * scale.x, at.y + (offset.y + p.y) * scale.y)).ToArray();
+        }
+
         internal override (Vector2 min, Vector2 max) Bounds()
         {
             var min = new Vector2(points.Min(p => p.x), points.Min(p => p.y));

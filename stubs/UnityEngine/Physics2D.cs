@@ -1,6 +1,7 @@
-// Stand-in of the Unity engine: 2D physics queries, not a simulation. Casts are answered from the axis-aligned
-// boxes of the enabled colliders of active objects on the masked layers; a cast that starts inside a box hits it
-// at distance 0, as the engine's queries do. Contacts are raised by the host (EngineLoop.Touch / Part).
+// Stand-in of the Unity engine: 2D physics queries, not a simulation. Casts are answered from the enabled colliders
+// of active objects on the masked layers: boxes, and the convex polygons of polygon colliders for rays and lines
+// (a box cast takes a polygon's bounding box). A cast that starts inside a collider hits it at distance 0, as the
+// engine's queries do. Contacts are raised by the host (EngineLoop.Touch / Part).
 using System;
 
 namespace UnityEngine
@@ -43,13 +44,40 @@ namespace UnityEngine
                 {
                     if (!(c is Collider2D collider) || !collider.enabled) continue;
                     var (min, max) = collider.Bounds();
-                    if (!Enter(origin, dir, min - half, max + half, out float t) || t > distance || t >= bestDistance) continue;
+                    float t;
+                    bool hit = collider is PolygonCollider2D polygon && half == Vector2.zero
+                        ? Enter(origin, dir, polygon.WorldPoints(), out t)
+                        : Enter(origin, dir, min - half, max + half, out t);
+                    if (!hit || t > distance || t >= bestDistance) continue;
                     bestDistance = t;
                     best = new RaycastHit2D { collider = collider, distance = t, point = origin + dir * t };
                 }
             }
             return best;
         }
+
+        /// <summary>Where a ray enters a convex polygon: 0 when it starts inside; a ray leaving from its edge does not hit it.</summary>
+        static bool Enter(Vector2 origin, Vector2 dir, Vector2[] points, out float t)
+        {
+            t = float.PositiveInfinity;
+            int sign = 0;
+            bool inside = true;
+            for (int i = 0; i < points.Length; i++)
+            {
+                Vector2 a = points[i], edge = points[(i + 1) % points.Length] - a, toOrigin = origin - a;
+                float side = Cross(edge, toOrigin);
+                if (Math.Abs(side) < 1e-6f || (sign != 0 && Math.Sign(side) != sign)) inside = false;
+                sign = sign == 0 ? Math.Sign(side) : sign;
+                float denominator = Cross(dir, edge);
+                if (Math.Abs(denominator) < 1e-9f) continue;
+                float along = Cross(-toOrigin, edge) / denominator, at = Cross(-toOrigin, dir) / denominator;
+                if (along > 1e-5f && at >= 0 && at <= 1) t = Math.Min(t, along);
+            }
+            if (inside) t = 0;
+            return inside || t < float.PositiveInfinity;
+        }
+
+        static float Cross(Vector2 a, Vector2 b) => a.x * b.y - a.y * b.x;
 
         /// <summary>Where a ray enters a box: 0 when it starts inside; a ray leaving from the box's edge does not hit it.</summary>
         static bool Enter(Vector2 origin, Vector2 dir, Vector2 min, Vector2 max, out float t)
