@@ -18,6 +18,7 @@ public class DataTests : Session
         Assert.Equal(new Vector3(-5, 0, 0), Find("CheckPoint(Clone)").transform.position);
         Assert.Equal(new Vector3(7, 1, 0), Find("GoalObject(Clone)").transform.position);
         Assert.Equal(91, Find("Blocks").transform.childCount);
+        Assert.Equal(21 + 11, Find("Grid").transform.childCount);
         Assert.Equal("×4", Find("TypeButton(Clone)/Text").GetComponent<Text>().text);
     }
 
