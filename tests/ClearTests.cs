@@ -8,8 +8,6 @@ using ZENDENIA.Core.Model;
 
 public class ClearTests : Session
 {
-    void ClearStage() => Run("press PlayButton", "wait 2", "touch Player(Clone) CheckPoint(Clone)", "touch Player(Clone) GoalObject(Clone)", "wait 2");
-
     bool Encrypted(string file) => File.ReadAllBytes(SaveFolder + file)[0] != '{';
 
     [Fact]

@@ -52,6 +52,9 @@ public abstract class Session : IDisposable
         Run("wait 2", "press StageButton(Clone)#" + stage, "press LoadStageButton", "wait 3");
     }
 
+    /// <summary>Plays the loaded stage through its one checkpoint to the goal.</summary>
+    protected void ClearStage() => Run("press PlayButton", "wait 2", "touch Player(Clone) CheckPoint(Clone)", "touch Player(Clone) GoalObject(Clone)", "wait 2");
+
     protected GameModel Model => Get<GameModel>("GameManager");
 
     /// <summary>The world point of a stage cell, as MapView places it.</summary>

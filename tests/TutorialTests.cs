@@ -8,8 +8,6 @@ public class TutorialTests : Session
 {
     int Progress => PlayerData.Load().tutorialProgress;
 
-    void Clear() => Run("press PlayButton", "wait 2", "touch Player(Clone) CheckPoint(Clone)", "touch Player(Clone) GoalObject(Clone)", "wait 2");
-
     [Fact]
     public void TheTutorialRunsFromAFreshSaveToItsEnd()
     {
@@ -31,7 +29,7 @@ public class TutorialTests : Session
         foreach (var (x, y) in new[] { (8, 4), (9, 4), (10, 4), (13, 5) }) Run("click " + Cell(x, y));
         Assert.Equal(10100, Model.Map[13, 5]);
         Assert.True(Get<Button>("PlayButton").enabled);
-        Clear();
+        ClearStage();
         Assert.False(Get<Button>("MenuButton").enabled);
         Run("press NextStageButton", "wait 3");
         Assert.Equal(3, Progress);
@@ -49,13 +47,13 @@ public class TutorialTests : Session
         Assert.Equal(5, Progress);
         Run("press DeleteButton", "click " + Cell(9, 4), "click " + Cell(13, 5));
         Assert.Equal((10100, 0, 0), (Model.Map[8, 4], Model.Map[9, 4], Model.Map[13, 5]));
-        Clear();
+        ClearStage();
         Run("press NextStageButton", "wait 3");
         Assert.Equal(6, Progress);
 
         Run("wait 2.5s", "press TypeButton(Clone)", "wait 1", "click " + Cell(6, 6), "click " + Cell(7, 7));
         Assert.Equal(10100, Model.Map[7, 7]);
-        Clear();
+        ClearStage();
         Assert.False(PlayerData.Load().tutorialCleared);
         Run("press HelpRecommendPanel(Clone)/Panel/OkButton", "wait 1");
         Assert.True(PlayerData.Load().tutorialCleared);

@@ -110,7 +110,7 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
             Out.WriteLine("[scene " + lastScene + "]");
         }
 
-        /// <summary>Presses a button as the event system would: only an active, enabled and interactable one; it becomes the selected object.</summary>
+        /// <summary>Presses a button as the event system would: only an active, enabled and interactable one; the pointer is then over it and it is the selected object.</summary>
         public static void Press(GameObject go)
         {
             var button = go.GetComponent<Button>();
@@ -121,7 +121,11 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
             }
             Frame(() =>
             {
-                if (EventSystem.current) EventSystem.current.SetSelectedGameObject(go);
+                if (EventSystem.current)
+                {
+                    EventSystem.current.SetPointerOver(go);
+                    EventSystem.current.SetSelectedGameObject(go);
+                }
                 button.onClick.Invoke();
             });
         }
