@@ -57,6 +57,7 @@ public class PlayTests : Session
         Run("axis Horizontal 0");
         StandAt(4);
         StandAt(5);
+        Assert.Equal(new Vector3(-5, -4.2f, -10), Find("MainCamera").transform.position);
         Run("touch Player(Clone) KeyBlock(Clone)", "touch Player(Clone) CheckPoint(Clone)");
         Assert.False(Get<BoxCollider2D>(At(4, 0)).enabled);
 

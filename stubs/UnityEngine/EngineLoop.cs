@@ -80,7 +80,7 @@ namespace UnityEngine
 
         internal static void RequestScene(string name) => pendingScene = name;
 
-        /// <summary>Empties the world: every object goes, kept or not; the clock, input and contacts start again.</summary>
+        /// <summary>Empties the world: every object goes, kept or not; the clock, input, contacts and window start again.</summary>
         public static void Reset()
         {
             foreach (var root in roots.ToArray()) DestroyNow(root);
@@ -92,6 +92,7 @@ namespace UnityEngine
             loadedScene = null;
             frame = 0;
             Input.Clear();
+            Screen.SetResolution(1920, 1080, false);
         }
 
         /// <summary>Active scene objects in hierarchy order, those kept across loads first.</summary>

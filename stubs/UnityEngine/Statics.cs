@@ -68,7 +68,7 @@ namespace UnityEngine
         public int height;
     }
 
-    /// <summary>A window on a fixed 2560 x 1440 monitor; SetResolution keeps what it is given.</summary>
+    /// <summary>A window, 1920 x 1080 at first, on a fixed 2560 x 1440 monitor; SetResolution keeps what it is given.</summary>
     public static class Screen
     {
         public static Resolution currentResolution => new Resolution { width = 2560, height = 1440 };
