@@ -71,14 +71,14 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
                     case "touch": Contact(w, true); break;
                     case "part": Contact(w, false); break;
                     case "slider":
-                        var slider = Find(w[1]);
+                        var slider = Part<Slider>(w[1]);
                         Frame(() =>
                         {
-                            slider.GetComponent<Slider>().value = Number(w[2]);
+                            slider.value = Number(w[2]);
                             slider.GetComponent<EventTrigger>()?.OnPointerUp(new BaseEventData(EventSystem.current));
                         });
                         break;
-                    case "dropdown": Find(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); break;
+                    case "dropdown": Part<Dropdown>(w[1]).value = int.Parse(w[2]); break;
                     case "show": Out.Write(Show(w.Length > 1 ? Find(w[1]) : null)); break;
                     case "quit": return false;
                     default: Out.WriteLine(Help); break;
@@ -132,7 +132,7 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
 
         static void Contact(string[] w, bool touch)
         {
-            Collider2D a = Collider(w[1]), b = Collider(w[2]);
+            Collider2D a = Part<Collider2D>(w[1]), b = Part<Collider2D>(w[2]);
             bool done = false;
             Frame(() => done = touch ? EngineLoop.Touch(a, b) : EngineLoop.Part(a, b));
             if (!done) Out.WriteLine(touch ? "no contact: a collider is off, inactive or already touching" : "they were not touching");
@@ -167,8 +167,8 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
             if (body != null) body.velocity = Vector2.zero;
         }
 
-        static Collider2D Collider(string reference)
-            => Find(reference).GetComponent<Collider2D>() ?? throw new ArgumentException(reference + " has no collider");
+        static T Part<T>(string reference) where T : Component
+            => Find(reference).GetComponent<T>() ?? throw new ArgumentException(reference + " has no " + typeof(T).Name);
 
         static void Mouse(string[] w, int at, bool down)
         {

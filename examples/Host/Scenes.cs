@@ -22,15 +22,21 @@ namespace Host
             EngineLoop.scenes["Clear"] = Clear;
         }
 
-        /// <summary>Every scene holds the audio player first; the first one keeps itself across loads and later ones remove themselves.</summary>
+        /// <summary>
+        /// Every scene holds the audio player first; the first one keeps itself across loads and later ones remove
+        /// themselves. Music clips (ZENDENIA_*, level*) last 8 s, their intros 2 s, sound effects half a second.
+        /// </summary>
         static void Audio()
         {
             var audio = Obj("Audio", null);
             audio.tag = "AudioPlayer";
             var player = audio.AddComponent<AudioPlayer>().Set("basePlayer", Prefabs.BasePlayer);
             foreach (var f in typeof(AudioPlayer).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                if (f.FieldType == typeof(AudioClip))
-                    f.SetValue(player, Clip(f.Name, f.Name.Contains("intro") ? 2 : char.IsUpper(f.Name[0]) || f.Name.StartsWith("level") ? 8 : 0.5f));
+            {
+                if (f.FieldType != typeof(AudioClip)) continue;
+                bool music = f.Name.StartsWith("ZENDENIA") || f.Name.StartsWith("level");
+                f.SetValue(player, Clip(f.Name, !music ? 0.5f : f.Name.EndsWith("intro") ? 2 : 8));
+            }
         }
 
         static void Logo()

@@ -156,7 +156,7 @@ namespace UnityEngine
                 float before = animator.time;
                 animator.time += dt;
                 foreach (var evt in clip.events)
-                    if (evt.time > before - (before == 0 ? 1 : 0) && evt.time <= animator.time) EngineLoop.SendToObject(animator.gameObject, evt.functionName);
+                    if ((evt.time > before || evt.time == 0 && before == 0) && evt.time <= animator.time) EngineLoop.SendToObject(animator.gameObject, evt.functionName);
                 if (animator.time >= clip.length)
                 {
                     if (animator.current == clip) animator.current = null;
