@@ -100,7 +100,7 @@ namespace Host
             Box(Block("HalfBlock/HalfTopBlock", Blocks, typeof(BlockBehaviour), false), 1, 0.5f, 0, 0.25f);
             Box(Block("HalfBlock/HalfBottomBlock", Blocks, typeof(BlockBehaviour), false), 1, 0.5f, 0, -0.25f);
             Box(Block("OnewayBlock", Blocks, typeof(BlockBehaviour), false), 1, 0.2f, 0, 0.4f);
-            Block("UneditableArea", Pierceable, typeof(BlockBehaviour), false);
+            Block("UneditableArea", Pierceable, typeof(BlockBehaviour));
             Block("JumpBlock", Blocks, typeof(JumpBlock));
             Block("CantJumpBlock", Blocks, typeof(CantJumpBlock));
             Block("BreakBlock", Blocks, typeof(BreakBlock));
