@@ -58,8 +58,8 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
                 {
                     case "scene": SceneManager.LoadSceneAsync(w[1]); Frames(1); break;
                     case "press": Press(Find(w[1])); break;
-                    case "click": Mouse(w, 1, true); Frames(1); Input.SetMouseButton(Button(w, 3), false); Frames(1); break;
-                    case "down": Mouse(w, 1, true); Frames(1); break;
+                    case "click": MouseDown(w); Frames(1); Input.SetMouseButton(Button(w, 3), false); Frames(1); break;
+                    case "down": MouseDown(w); Frames(1); break;
                     case "drag": Input.mousePosition = ToScreen(Number(w[1]), Number(w[2])); Frames(1); break;
                     case "up": Input.SetMouseButton(Button(w, 1), false); Frames(1); break;
                     case "key": Input.SetKey(Key(w[1]), true); Frames(1); Input.SetKey(Key(w[1]), false); Frames(1); break;
@@ -170,15 +170,16 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
         static T Part<T>(string reference) where T : Component
             => Find(reference).GetComponent<T>() ?? throw new ArgumentException(reference + " has no " + typeof(T).Name);
 
-        static void Mouse(string[] w, int at, bool down)
+        /// <summary>A press on a world point: the pointer is over no UI object and nothing stays selected.</summary>
+        static void MouseDown(string[] w)
         {
-            Input.mousePosition = ToScreen(Number(w[at]), Number(w[at + 1]));
+            Input.mousePosition = ToScreen(Number(w[1]), Number(w[2]));
             if (EventSystem.current)
             {
                 EventSystem.current.SetSelectedGameObject(null);
                 EventSystem.current.SetPointerOver(null);
             }
-            Input.SetMouseButton(Button(w, at + 2), down);
+            Input.SetMouseButton(Button(w, 3), true);
         }
 
         /// <summary>A world point in screen pixels, through the main camera.</summary>
