@@ -223,9 +223,7 @@ namespace UnityEngine
                 t.parentTransform = parent;
                 if (worldPositionStays) t.position = world;
             }
-            if (copy.InScene && copy.activeInHierarchy)
-                foreach (var obj in Walk(copy, true))
-                    foreach (var b in obj.components.OfType<Behaviour>().ToArray()) if (b.enabled) Send(b, "OnEnable");
+            ActiveChanged(copy, false);
             return copy;
         }
 
