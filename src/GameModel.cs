@@ -27,6 +27,7 @@ public class GameModel : MonoBehaviour
     private byte[] pngData;
     private Point tmpPoint;
     private MapCell beforeMoveData, afterMoveBlockData;
+    private ZENDENIA.Core.Model.State beforeMoveState;
     private AudioPlayer audioPlayer;   
     public Subject<Unit> OnClickedOutOfUI = new Subject<Unit>();
     private ReactiveProperty<Point> ClickPoint = new ReactiveProperty<Point>();
@@ -412,6 +413,7 @@ public class GameModel : MonoBehaviour
     /// </summary>
     private void MoveStart(Point point)
     {
+        beforeMoveState = CurrentState.Value;
         CurrentState.Value = ZENDENIA.Core.Model.State.Moving;
         if (operationModel.GetLatestPlacingPoint() != point)
         {
@@ -520,14 +522,7 @@ public class GameModel : MonoBehaviour
         }
 
         // 移動し終わったら，直前の状態に戻す
-        if (SelectedBlockId.Value != 0)
-        {
-            CurrentState.Value = ZENDENIA.Core.Model.State.Placing;
-        }
-        else
-        {
-            CurrentState.Value = ZENDENIA.Core.Model.State.Editing;
-        }
+        CurrentState.Value = beforeMoveState;
     }
 
     public void ClearStackEmpty()

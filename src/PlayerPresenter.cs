@@ -123,14 +123,14 @@ public class PlayerPresenter : MonoBehaviour
             StartCoroutine(playerModel.EnableToJump(3));
 
             playerView.PlayJumpSE();
-
-            // failJumping is cleared only when up is released, so this sound plays at most once
-            // per press.
-            if(!failJumping)
-            {
-                playerView.PlayJumpMissSE();
-                failJumping = true;
-            }
+            failJumping = true;
+        }
+        // failJumping is cleared only when up is released, so this sound plays at most once
+        // per press, and not while up is still held after a jump.
+        else if(upKey && !failJumping)
+        {
+            playerView.PlayJumpMissSE();
+            failJumping = true;
         }
         if(Input.GetAxis("Vertical") <= 0f)
         {

@@ -113,9 +113,9 @@ public class SelectModel : MonoBehaviour
     {
         int maxNum = playerData.numberOfOpenedPacks;
         int num = SelectedPack.Value + change;
-        // Pack numbers may run from 0 up to numberOfOpenedPacks, both included; a step outside
-        // that range is ignored.
-        if(0 <= num && num <= maxNum)
+        // Pack numbers may run from 0 up to numberOfOpenedPacks, both included, and no further
+        // than the last pack, 4, as the next pack button; a step outside that range is ignored.
+        if(0 <= num && num <= maxNum && num <= 4)
         {
             SelectedPack.Value = num;
         }

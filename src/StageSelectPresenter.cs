@@ -41,6 +41,16 @@ public class StageSelectPresenter : MonoBehaviour
         {
             CreatePanel(packNum);
         });
+        // Subscribed once here, not in CreatePanel, so one click resets the pack once.
+        packResetButton.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+        {
+            //パックのデータを削除して、もう一度パネルつくる
+            audioPlayer.PlaySE(AudioPlayer.NameOfSE.Delete);
+            model.DeleteCurrentPackData();
+            selectView.HidePanel();
+            CreatePanel(model.SelectedPack.Value);
+            tabController.SetCurrentTab(tabController.tabs[0]);
+        });
         model.SelectedStage.Subscribe(stageNum =>
         {
             // -1 is the "no stage chosen" value SelectedStage starts with; the load button stays
@@ -114,21 +124,6 @@ public class StageSelectPresenter : MonoBehaviour
 
 
         }
-
-        // This subscribes again on every CreatePanel call, including the one made from inside this
-        // handler, so one click runs every handler added so far.
-        packResetButton.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
-        {
-            //パックのデータを削除して、もう一度パネルつくる
-            audioPlayer.PlaySE(AudioPlayer.NameOfSE.Delete);
-            model.DeleteCurrentPackData();
-            selectView.HidePanel();
-            CreatePanel(model.SelectedPack.Value);
-            TabController tabController = GameObject.Find("Tabs").GetComponent<TabController>();
-            tabController.SetCurrentTab(tabController.tabs[0]);
-        });
-
-
 
         selectView.ChangeLoadStageButtonColor(packNumber);
 

@@ -46,6 +46,18 @@ public class EditTests : Session
     }
 
     [Fact]
+    public void ADragEndsInTheStateItBeganIn()
+    {
+        SaveWithTutorialCleared();
+        EnterStage(1);
+        Run("press TypeButton(Clone)", "click " + Cell(8, 4), "press DeleteButton", "press DeleteButton");
+        Run("down " + Cell(8, 4), "drag " + Cell(9, 4), "up");
+        Assert.Equal(State.Editing, Model.CurrentState.Value);
+        Run("click " + Cell(10, 4));
+        Assert.Equal(0, Model.Map[10, 4]);
+    }
+
+    [Fact]
     public void AFilledCellAStageBlockOrAnEmptyStockPlaysTheErrorSoundAndChangesNothing()
     {
         SaveWithTutorialCleared();

@@ -92,6 +92,20 @@ public class PlayTests : Session
     }
 
     [Fact]
+    public void AJumpPlaysOnlyItsSoundAndEachPressThatCannotJumpPlaysTheMissSoundOnce()
+    {
+        Play();
+        StandAt(1, 0, 5);
+        Run("axis Vertical 1", "wait 5");
+        Assert.Equal((1, 0), (Playing("jump"), Playing("jump_miss")));
+
+        Run("axis Vertical 0");
+        StandAt(1, 2, 5);
+        Run("axis Vertical 1", "wait 5", "axis Vertical 0", "axis Vertical 1");
+        Assert.Equal((1, 2), (Playing("jump"), Playing("jump_miss")));
+    }
+
+    [Fact]
     public void EachCheckpointCountsOnceAndTheGoalOpensWhenAllArePassed()
     {
         Play();

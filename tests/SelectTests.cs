@@ -54,4 +54,22 @@ public class SelectTests : Session
         Run("press BackTitleButton", "wait 1");
         Assert.Equal("Title", EngineLoop.loadedScene);
     }
+
+    [Fact]
+    public void TheArrowKeyStopsAtTheLastPackAsTheNextButtonDoes()
+    {
+        SaveWithTutorialCleared(5);
+        Start("Select");
+        Run("wait 2", "key RightArrow", "key RightArrow", "key RightArrow", "key RightArrow", "key RightArrow", "wait 1");
+        Assert.Equal("Pack4", Get<Text>("PackName").text);
+    }
+
+    [Fact]
+    public void OnePressOfPackResetResetsThePackOnceAfterPackSwitches()
+    {
+        SaveWithTutorialCleared(1);
+        Start("Select");
+        Run("wait 2", "key RightArrow", "key LeftArrow", "press PackResetButton", "wait 1");
+        Assert.Equal(1, Playing("delete"));
+    }
 }

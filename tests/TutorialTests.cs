@@ -1,5 +1,6 @@
 // The tutorial, from a fresh save to its end, through the Title, Select and Game scenes.
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -64,5 +65,14 @@ public class TutorialTests : Session
         Assert.True(Get<Button>("BackTitleButton").interactable);
         Assert.Throws<System.ArgumentException>(() => Find("SelectSceneTutorial(Clone)"));
         Assert.Equal(3, Object.FindObjectsOfType<StageButtonView>().Length);
+    }
+
+    [Fact]
+    public void OnlyTheFirstClickOfTheStageButtonActsForTheTutorial()
+    {
+        Start("Title");
+        Run("wait 1", "press StartButton", "wait 2", "press StageButton(Clone)", "wait 1", "press StageButton(Clone)", "wait 1");
+        Assert.Equal(2, Progress);
+        Assert.Single(Find("LoadStageButton").transform.Cast<Transform>(), t => t.name == "FocusEffectUI(Clone)");
     }
 }

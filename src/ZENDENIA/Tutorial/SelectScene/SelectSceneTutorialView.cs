@@ -152,9 +152,9 @@ namespace ZENDENIA.Tutorial.SelectScene
         public void SetEventStage1Button(GameObject button)
         {
             EmphasizeObject(button);
-            // Each call adds another click subscription, and each click starts the coroutine
-            // again, which saves progress again.
-            button.GetComponent<Button>().OnClickAsObservable().
+            // Only the first click acts for the tutorial: it starts the coroutine, which saves
+            // progress once.
+            button.GetComponent<Button>().OnClickAsObservable().First().
             Subscribe(_ =>
             {
                 Debug.Log("clclclclc");
@@ -190,7 +190,7 @@ namespace ZENDENIA.Tutorial.SelectScene
            
 
             // The first click on obj removes its emphasis.
-            obj.GetComponent<Button>().OnClickAsObservable()
+            obj.GetComponent<Button>().OnClickAsObservable().First()
              .Subscribe(_ => { Debug.Log("clcked"); focusController.Unfocus(obj); });
         }
     }
