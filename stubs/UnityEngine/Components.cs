@@ -238,7 +238,7 @@ namespace UnityEngine
         public int height { get; protected set; }
     }
 
-    /// <summary>Pixels are RGBA bytes; PNG encoding and decoding are real.</summary>
+    /// <summary>Pixels are RGBA bytes; PNG encoding and decoding are real, handed on to BigGustave.</summary>
     public class Texture2D : Texture
     {
         byte[] pixels;
@@ -260,13 +260,31 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public byte[] EncodeToPNG() => Png.Encode(width, height, pixels);
+
+        /// <summary>A PNG through BigGustave; the engine keeps the bottom row first, a PNG the top row.</summary>
+        public byte[] EncodeToPNG()
+        {
+            var png = BigGustave.PngBuilder.Create(width, height, true);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    int at = ((height - 1 - y) * width + x) * 4;
+                    png.SetPixel(new BigGustave.Pixel(pixels[at], pixels[at + 1], pixels[at + 2], pixels[at + 3], false), x, y);
+                }
+            return png.Save();
+        }
 
         public bool LoadImage(byte[] data)
         {
-            var image = Png.Decode(data);
-            if (image.pixels == null) return false;
-            (width, height, pixels) = image;
+            var png = BigGustave.Png.Open(data);
+            (width, height, pixels) = (png.Width, png.Height, new byte[png.Width * png.Height * 4]);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    var pixel = png.GetPixel(x, y);
+                    int at = ((height - 1 - y) * width + x) * 4;
+                    (pixels[at], pixels[at + 1], pixels[at + 2], pixels[at + 3]) = (pixel.R, pixel.G, pixel.B, pixel.A);
+                }
             return true;
         }
     }
