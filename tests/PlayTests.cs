@@ -16,7 +16,7 @@ public class PlayTests : Session
     {
         (0, 1, 1), (1, 3, 2), (3, 3, 2), (18, 3, 3), (2, 0, 200), (3, 0, 210), (4, 0, 300), (5, 3, 320), (6, 0, 330),
         (7, 0, 900), (8, 1, 420), (9, 1, 1000), (10, 1, 410), (11, 0, 400), (12, 1, 500), (13, 1, 310), (14, 1, 800),
-        (14, 6, 511), (14, 4, 10701), (17, 4, 100), (16, 1, 600), (17, 0, 402),
+        (14, 6, 511), (14, 4, 10701), (17, 4, 100), (16, 1, 600), (17, 0, 402), (19, 6, 510), (19, 8, 700),
     };
 
     PlayerPresenter Player => Get<PlayerPresenter>("Player(Clone)");
@@ -237,12 +237,15 @@ public class PlayTests : Session
         Play();
         var beams = Lasers();
         Assert.Contains(beams, l => l.transform.position.x == 6 && l.transform.position.y == -1);
-        Assert.DoesNotContain(beams, l => l.transform.position.x > 6.5f);
+        Assert.DoesNotContain(beams, l => l.transform.position.x > 6.5f && l.transform.position.y == -1);
+        Assert.Contains(beams, l => l.transform.position.x == 10 && l.transform.position.y == 3);
 
         StandAt(7, 0, 3);
         beams = Lasers();
         Assert.Contains(beams, l => l.transform.position.x == 3 && l.transform.position.y == -1);
-        Assert.DoesNotContain(beams, l => l.transform.position.x == 5);
+        Assert.DoesNotContain(beams, l => l.transform.position.x == 5 && l.transform.position.y == -1);
+        Assert.Contains(beams, l => l.transform.position.x == 8 && l.transform.position.y == 3);
+        Assert.DoesNotContain(beams, l => l.transform.position.x == 10);
     }
 
     [Fact]

@@ -28,7 +28,7 @@ namespace Host
   touch OBJ OBJ | part OBJ OBJ        two objects start or stop touching
   slider OBJ VALUE         drag a slider to a value and let go
   dropdown OBJ VALUE       choose a dropdown entry
-  show [OBJ]               the active objects, or one object's subtree, as text
+  show [OBJ]               the active objects, or one object's subtree, as text; a colour not white and a scale not 1 are shown
   quit
 OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y for the object at a world point.";
 
@@ -195,7 +195,7 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
         static KeyCode Key(string name) => Enum.TryParse(name, out KeyCode key) ? key : throw new ArgumentException("no key " + name);
         static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        /// <summary>The active objects under a root (or all), one a line, with their position and what they show.</summary>
+        /// <summary>The active objects under a root (or all), one a line, with their position, their scale when not 1 and what they show.</summary>
         public static string Show(GameObject root)
         {
             var text = new StringBuilder();
@@ -206,6 +206,7 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
                 for (var t = go.transform.parent; t != null && (root == null || t != root.transform.parent); t = t.parent) depth++;
                 Vector3 p = go.transform.position;
                 text.Append(' ', depth * 2).Append(go.name).Append(FormattableString.Invariant($" ({p.x:0.##}, {p.y:0.##})"));
+                if (go.transform.localScale != Vector3.one) text.Append(" scale=" + go.transform.localScale);
                 foreach (var c in go.GetComponents<Component>()) text.Append(Describe(c));
                 text.AppendLine();
             }
@@ -218,13 +219,15 @@ OBJ is a name, a path a/b/c, the k-th active object of a name NAME#k, or @X,Y fo
             return false;
         }
 
+        static string Tint(Color color) => color.Equals(Color.white) ? "" : " color=" + color;
+
         static string Describe(Component c)
         {
             switch (c)
             {
                 case SpriteRenderer r: return " sprite=" + r.sprite?.name + (r.enabled ? "" : " hidden") + (r.color.a < 1 ? FormattableString.Invariant($" alpha={r.color.a:0.##}") : "");
-                case Image i: return " image=" + i.sprite?.name + (i.enabled ? "" : " hidden");
-                case Text t: return " \"" + t.text + "\"";
+                case Image i: return " image=" + i.sprite?.name + (i.enabled ? "" : " hidden") + Tint(i.color);
+                case Text t: return " \"" + t.text + "\"" + Tint(t.color);
                 case Button b: return " button" + (b.enabled ? "" : " disabled") + (b.interactable ? "" : " not-interactable");
                 case Slider s: return FormattableString.Invariant($" slider={s.value:0.##}");
                 case Dropdown d: return " dropdown=" + d.value;

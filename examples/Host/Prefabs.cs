@@ -140,8 +140,10 @@ namespace Host
 
             var mirrorL = Block("MirrorBlockL", Blocks, typeof(MirrorBlock), false);
             var mirrorR = Block("MirrorBlockR", Blocks, typeof(MirrorBlock), false);
-            mirrorL.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(-0.5f, 0.5f) };
-            mirrorR.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f) };
+            // Each form's collider is its own diagonal, as MirrorBlock turns beams (L '/', R '\'), so a turn moves the
+            // point where a beam from any side meets the mirror, and the beam is rebuilt.
+            mirrorL.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, 0.5f) };
+            mirrorR.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-0.5f, 0.5f), new Vector2(0.5f, -0.5f) };
             foreach (var mirror in new[] { mirrorL, mirrorR })
             {
                 mirror.tag = "Mirror";
