@@ -63,15 +63,15 @@ public class BlockDirectionView : MonoBehaviour
     /// <summary>
     /// パネルのボタンにイベントを設定する
     /// </summary>
-    public void SetEventToButton(System.Action<BlockSelectButtonData> act)
+    public void SetEventToButton(System.Action<BlockSelectButtonData> act, GameObject owner)
     {
         // ボタンにイベントをくっつける
         for(int i = 0; i < bsButtons.Length; i++)
         {
             BlockSelectButton bs = bsButtons[i];
-            // Every button, hidden ones included, is subscribed. Subscriptions end when this
-            // object is destroyed, so calling this again makes each click run both handlers.
-            bs.OnClicked.Subscribe(act).AddTo(gameObject);
+            // Every button, hidden ones included, is subscribed. Subscriptions end when the owner
+            // is destroyed, so a rebuilt type button does not leave its old handler behind.
+            bs.OnClicked.Subscribe(act).AddTo(owner);
         }
     }
 

@@ -32,7 +32,7 @@ public class BlockSelectButton : MonoBehaviour
         blockImg = this.GetComponent<Image>();
         this.GetComponent<Button>()
             .OnClickAsObservable()
-            .Where(_ => bsdata.stock >= 0)
+            .Where(_ => bsdata.stock > 0)
             .Subscribe(_ => {subject.OnNext(bsdata);});
     }
 

@@ -121,12 +121,13 @@ public class BlockTypeButtonPresenter : MonoBehaviour
             })
             .AddTo(gameObject);
 
-        blockDirectionView.SetEventToButton(OnClickBlockPanelButton());
+        blockDirectionView.SetEventToButton(OnClickBlockPanelButton(), gameObject);
     }
 
     /// <summary>
     /// Collects ids from initialId up to initialId + 9, which makes 120 cover 120 to 129. Ids 101
-    /// to 104 are skipped, and ids missing from the available list show a stock of zero.
+    /// to 104 are skipped. Every variant carries the stock of initialId, as stock is counted per
+    /// group of ten ids.
     /// </summary>
     private BlockSelectButtonData[] FormatData(int initialId) 
     {   
@@ -136,8 +137,8 @@ public class BlockTypeButtonPresenter : MonoBehaviour
             if (initialId <= id && id < initialId + 10) 
             {
                 if (id == 101 || id == 102 || id == 103 || id == 104) continue;
-                int stock = model.AvailableBlockDictionary.ContainsKey(id) 
-                    ? model.AvailableBlockDictionary[id] : 0;
+                int stock = model.AvailableBlockDictionary.ContainsKey(initialId) 
+                    ? model.AvailableBlockDictionary[initialId] : 0;
                 BlockSelectButtonData bsdata 
                     = new BlockSelectButtonData(id, stock, model.GetSpriteById(id));
                 list.Add(bsdata);

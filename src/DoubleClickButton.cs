@@ -32,11 +32,13 @@ public class DoubleClickButton : Button {
 
 	// Unityインスペクタで有効にされたら呼ばれる
 	protected override void OnEnable() {
+		base.OnEnable();
 		onClick.AddListener(DoubleClicked);
 	}
 
 	// Unityインスペクタで無効にされたら呼ばれる
 	protected override void OnDisable() {
+		base.OnDisable();
 		onClick.RemoveListener(DoubleClicked);
 	}
 }

@@ -14,8 +14,9 @@ public class FocusController : MonoBehaviour
     }
 
     public void Focus(GameObject obj) {
+        // An object already focused keeps its one effect.
+        if (targets.ContainsKey(obj)) return;
         GameObject target = focusView.Focus(obj);
-        // Focusing the same object twice throws on the duplicate key.
         targets.Add(obj, target);
     }
 

@@ -8,6 +8,7 @@ public class ScreenCaptureView : MonoBehaviour
 {
     [SerializeField] Sprite defaultCapture;//キャプチャのデフォルト画像
     Image img;
+    Sprite capture;//表示中のキャプチャ
     const int imgWidth = 2048;
     const int imgHeight = 1024;
 
@@ -18,12 +19,14 @@ public class ScreenCaptureView : MonoBehaviour
 
     public void DestroyCapturePanel()
     {
+        ReleaseCapture();
         img.preserveAspect = false;
         img.sprite = defaultCapture;
     }
 
     public void CreateCapturePanel(byte[] pngData)
     {
+        ReleaseCapture();
         //キャプチャが存在しないとき
         if (pngData == null)
         {
@@ -31,11 +34,29 @@ public class ScreenCaptureView : MonoBehaviour
             img.sprite = defaultCapture;
             return;
         }
-        Sprite capture = DecodeCapture(pngData);
+        capture = DecodeCapture(pngData);
         // Only real captures keep their aspect; the default sprite is stretched to fill the panel.
         img.preserveAspect = true;
         img.sprite = capture;
 
+    }
+
+    /// <summary>
+    /// The shown capture's texture and sprite were made by DecodeCapture, so they are destroyed
+    /// when the panel shows something else and when the panel is destroyed.
+    /// </summary>
+    void ReleaseCapture()
+    {
+        if (capture != null)
+        {
+            Destroy(capture.texture);
+            Destroy(capture);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        ReleaseCapture();
     }
 
     /// <summary>

@@ -95,6 +95,10 @@ public class EditTests : Session
         Assert.Equal(10401, Model.Map[5, 4]);
         Assert.Equal("FanBlockL", Find("TypeButton(Clone)#2").GetComponent<Image>().sprite.name);
         Assert.Equal("×1", Find("TypeButton(Clone)#2").transform.Find("Text").GetComponent<Text>().text);
+
+        Run("press TypeButton(Clone)#2", "press BlockSelectButton2", "click " + Cell(6, 4), "press TypeButton(Clone)#2", "press BlockSelectButton3");
+        Assert.Equal(10402, Model.Map[6, 4]);
+        Assert.Equal(State.Select, Model.CurrentState.Value);
     }
 
     [Fact]

@@ -45,6 +45,9 @@ public class SelectTests : Session
         Run("press LoadStageButton", "wait 3", "press PlayButton", "wait 2", "touch Player(Clone) CheckPoint(Clone)", "touch Player(Clone) GoalObject(Clone)", "press MenuButton", "wait 2", "press StageButton(Clone)");
         Assert.Equal(2048, Get<Image>("CapturePanel").sprite.texture.width);
         Assert.True(Get<Image>("CapturePanel").preserveAspect);
+        var capture = Get<Image>("CapturePanel").sprite;
+        Run("press StageButton(Clone)", "wait 1");
+        Assert.True(capture == null && capture.texture == null && Get<Image>("CapturePanel").sprite != null);
 
         Run("press PackResetButton", "wait 1");
         Assert.False(Directory.Exists(SaveFolder + "/Data/Pack0") || Directory.Exists(SaveFolder + "/StageClearImg/Pack0"));
