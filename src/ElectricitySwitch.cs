@@ -67,14 +67,14 @@ public class ElectricitySwitch : BlockBehaviour
             .TakeUntil(this.UpdateAsObservable().Where(_ => available))
             .Where(_ => player != null)
             .Select(_ => player)
-            .Where(_ => IsOn(player))
+            .Where(_ => HasPlayerLeft(player))
             .Subscribe(_ =>
             {
                 available = true;
             }); 
     }
 
-    private bool IsOn(Transform player)
+    private bool HasPlayerLeft(Transform player)
     {
         float playerOffsetX = Mathf.Abs(transform.position.x - player.position.x);
         float playerOffsetY = Mathf.Abs(transform.position.y - player.position.y);

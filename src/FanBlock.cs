@@ -53,14 +53,14 @@ public class FanBlock : BlockBehaviour
         switch (direction)
         {
             case Direction.Up:
-                var upY = CalcAjdustX(playerPos.x);
-                var upStartPos = new Vector2(upY, transform.position.y + offset);
+                var upX = CalcAjdustX(playerPos.x);
+                var upStartPos = new Vector2(upX, transform.position.y + offset);
                 Debug.DrawLine(upStartPos, upStartPos + Vector2.up * 2, Color.red);
                 return Physics2D.Linecast(upStartPos, upStartPos + Vector2.up * 2, groundLayer, -50f, 50f);
 
             case Direction.Down:
-                var downY = playerPos.x;
-                var downStartPos = new Vector2(downY, transform.position.y - offset);
+                var downX = playerPos.x;
+                var downStartPos = new Vector2(downX, transform.position.y - offset);
                 return Physics2D.Linecast(downStartPos, downStartPos + Vector2.down * 2, groundLayer, -50f, 50f);
 
             case Direction.Right:

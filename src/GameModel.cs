@@ -200,7 +200,7 @@ public class GameModel : MonoBehaviour
         }
         // Snapshot taken before this stage is added to the cleared list. FirstClear then fires
         // only when this clear turns "not all cleared" into "all cleared".
-        bool a=IsAllCrear();
+        bool wasAllCleared = IsAllCrear();
         // 現在使っているステージをpackData.csに報告
         packData.ClearedStageList.Add(StageNumber.Value);
 
@@ -219,8 +219,8 @@ public class GameModel : MonoBehaviour
             Debug.Log("Pack" + (PackNumber.Value + 1) + " が解放されました");
             OnUnlockedNextPack.OnNext(Unit.Default);
         }
-        Debug.Log(a);
-        if (IsAllCrear() && !a)
+        Debug.Log(wasAllCleared);
+        if (IsAllCrear() && !wasAllCleared)
         {
             Debug.Log("po");
             FirstClear.OnNext(Unit.Default);

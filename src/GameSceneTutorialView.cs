@@ -290,10 +290,10 @@ public class GameSceneTutorialView : MonoBehaviour
     
                 // Copy, so adding the extra (-2, -2) leaves deleteBlockPoints unchanged for later
                 // use.
-                List<Point> plusMinusOne = new List<Point>(deleteBlockPoints);
-                plusMinusOne.Add(new Point(-2, -2));
+                List<Point> deletePointsWithExtra = new List<Point>(deleteBlockPoints);
+                deletePointsWithExtra.Add(new Point(-2, -2));
 
-                NextBlockTaskPositions.OnNext(plusMinusOne);
+                NextBlockTaskPositions.OnNext(deletePointsWithExtra);
                 break;
             case 3:
                 DestroyTransparentSquares();

@@ -34,9 +34,9 @@ public class SensorBlock : BlockBehaviour
         this.OnTriggerEnter2DAsObservable()
             .Where((Collider2D _) => isActive)
             .Select((Collider2D _) => objectCount >= 0 ? objectCount : 0)
-            .Subscribe(ex =>
+            .Subscribe(count =>
             {
-                objectCount = ex + 1;
+                objectCount = count + 1;
                 if (objectCount == 1) SwitchSensor_On();
             });
         // Exits are ignored once the count is zero, so the count never goes below zero and a stray
@@ -44,9 +44,9 @@ public class SensorBlock : BlockBehaviour
         this.OnTriggerExit2DAsObservable()
             .Where((Collider2D _) => objectCount > 0 && isActive)
             .Select((Collider2D _) => objectCount)
-            .Subscribe(ex =>
+            .Subscribe(count =>
             {
-                objectCount = ex - 1;
+                objectCount = count - 1;
                 if (objectCount == 0)
                 {
                     SwitchSensor_Off();

@@ -168,7 +168,7 @@ namespace ZENDENIA.Block.Box
         //Playerがブロックの下にいるか調べる
         private bool IsAbovePlayer(Collider2D _playerCol)
         {
-            // Only BoxCollider2D is handled because the foot height uses size and offset.
+            // Only BoxCollider2D is handled because the top edge uses size and offset.
             if(!(_playerCol is BoxCollider2D playerCol))
             {
                 Debug.LogError("Playerの持つColliderが想定と異なります");
@@ -176,11 +176,11 @@ namespace ZENDENIA.Block.Box
             }
             var player = playerCol.gameObject;
             //プレイヤのコライダを調べる
-            float playerFootPosY = (player.transform.position.y + playerCol.offset.y) + (playerCol.size.y / 2) * player.transform.localScale.y;
+            float playerTopPosY = (player.transform.position.y + playerCol.offset.y) + (playerCol.size.y / 2) * player.transform.localScale.y;
             //ブロック下面のY座標
             float blockBottomPosY = transform.position.y - transform.localScale.y / 2;
 
-            return playerFootPosY < blockBottomPosY;
+            return playerTopPosY < blockBottomPosY;
         }
     }
 }
