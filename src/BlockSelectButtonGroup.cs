@@ -51,7 +51,7 @@ public class BlockSelectButtonGroup : MonoBehaviour
     private void MakeBlockButton(int id, Sprite sp)
     {
         GameObject obj;
-        obj = Object.Instantiate(TypeButton) as GameObject;
+        obj = Object.Instantiate(TypeButton);
         obj.transform.SetParent(this.gameObject.transform);
         obj.transform.localScale = new Vector3(1, 1, 1);
         // Buttons sit 150 units apart in a row, starting at x 150: the third button is at x 450.

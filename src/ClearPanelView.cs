@@ -86,7 +86,7 @@ public class ClearPanelView : MonoBehaviour {
         // An empty array leaves the area blank. A null one throws.
         foreach (Sprite n in sprites)
         {
-            GameObject cloneImg = GameObject.Instantiate(imgPref) as GameObject;
+            GameObject cloneImg = GameObject.Instantiate(imgPref);
             // false keeps the prefab's local layout rather than its world position.
             cloneImg.transform.SetParent(getBlockParentImage.GetComponent<RectTransform>(), false);
             cloneImg.transform.GetComponent<Image>().sprite = n;

@@ -236,7 +236,7 @@ public class PlayerPresenter : MonoBehaviour
         var hit2d = Physics2D.BoxCast(sidecenter, new Vector2(0.5f, 0.05f), 0.0f, Vector2.down, RayDistance, canJumpLayer, -50f, 50f);
 
         // RaycastHit2D turns to true only when a collider was hit.
-        return (bool)hit2d;
+        return hit2d;
     }
 
 }

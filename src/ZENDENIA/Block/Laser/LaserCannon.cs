@@ -166,7 +166,7 @@ namespace ZENDENIA.Block.Laser
             next = Instantiate(laserCannnon, pos + DirectionHelper.ToVector3(newDir) * 0.5f, Quaternion.identity).GetComponent<LaserCannon>();
             // The spawned cannon gets the prefab reference too, so it can spawn its own next
             // cannon.
-            next.GetComponent<LaserCannon>().laserCannnon = laserCannnon;
+            next.laserCannnon = laserCannnon;
             // Parented to this cannon's parent, not to this cannon, so DestroyLaser on this one
             // does not remove it.
             next.transform.SetParent(transform.parent);
