@@ -163,7 +163,7 @@ namespace ZENDENIA.Block.Laser
         // 鏡が置かれた時に呼ばれて、次のレーザ砲台を生成する
         private void GenerateNextCannon(Vector3 pos, Direction newDir)
         {
-            next = Instantiate(laserCannnon, pos + DirectionHelper.ToVector3(newDir) * 0.5f, Quaternion.identity).GetComponent<LaserCannon>();
+            next = Instantiate(laserCannnon, pos + DirectionHelper.ToVector3(newDir) * offset, Quaternion.identity).GetComponent<LaserCannon>();
             // The spawned cannon gets the prefab reference too, so it can spawn its own next
             // cannon.
             next.laserCannnon = laserCannnon;
@@ -313,10 +313,10 @@ namespace ZENDENIA.Block.Laser
         {
             switch (direction)
             {
-                case Direction.Left: return putPos + new Vector3(0.5f, 0, 0);
-                case Direction.Right: return putPos + new Vector3(-0.5f, 0, 0);
-                case Direction.Up: return putPos + new Vector3(0, -0.5f, 0);
-                case Direction.Down: return putPos + new Vector3(0, 0.5f, 0);
+                case Direction.Left: return putPos + new Vector3(offset, 0, 0);
+                case Direction.Right: return putPos + new Vector3(-offset, 0, 0);
+                case Direction.Up: return putPos + new Vector3(0, -offset, 0);
+                case Direction.Down: return putPos + new Vector3(0, offset, 0);
             }
             return Vector3.zero;
         }
