@@ -14,7 +14,7 @@ public class GameSceneView : MonoBehaviour
 
     public void Initialize()
     {
-        // Finds the player by tag, unlike MapView which finds it by name.
+        // Finds the audio player by tag, unlike MapView which finds it by name.
         audioPlayer = GameObject.FindWithTag("AudioPlayer").GetComponent<AudioPlayer>();
         PlayErrorSE.Subscribe(_ =>
         {
